@@ -1,0 +1,145 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+
+using Melroro.Valsavik.CE.Core;
+using log4net;
+using System.Reflection;
+namespace Melroro.Valsavik.CE
+{
+
+	public class AsynTcp
+	{
+
+		private static readonly ILog log=LogManager.GetLogger((MethodInfo.GetCurrentMethod().DeclaringType));
+		private int port;//服务端端口
+		private Socket listener;//侦听Socket
+        private ICommunicationEvent serverEvent;//服务端事件接口
+		private object sender;
+		private IContractHelper contractHelper=new ContractHelper();
+
+		public AsynTcp(int port)
+		{
+			this.port=port;
+		}
+
+		public Socket Listener
+		{
+			get{return listener;}
+		}
+
+		public IContractHelper ContractHelper
+		{
+			get{return contractHelper;}
+			set{contractHelper=value;}
+		}
+		public AsynTcp(int port,ICommunicationEvent serverEvent)
+		{
+			this.port=port;
+			this.serverEvent=serverEvent;
+		}
+
+		public AsynTcp(int port,ICommunicationEvent serverEvent,object sender)
+		{
+			this.port=port;
+			this.serverEvent=serverEvent;
+			this.sender=sender;
+		}
+
+		public void Start()
+		{
+			try
+			{
+				IPAddress[] iPAddresses=null;
+				string hostName="";
+				try
+				{
+					hostName=Dns.GetHostName();
+					IPHostEntry hostInfo=Dns.GetHostByName(hostName);
+					iPAddresses=hostInfo.AddressList;
+				}
+				catch(Exception e)
+				{
+					throw e;
+				}
+
+				if(iPAddresses==null||iPAddresses.Length<1)
+					throw new Exception("Unable to get local address");
+
+				listener=new Socket(AddressFamily.InterNetwork,SocketType.Stream,ProtocolType.Tcp);
+				listener.Bind(new IPEndPoint(iPAddresses[0],port));
+				listener.Listen(1000);
+				listener.BeginAccept(new AsyncCallback(OnConnectRequest),listener);
+
+			}
+			catch(Exception e)
+			{
+				log.Error("当准备监听服务时发生错误",e);
+				throw new Exception("当准备监听服务时发生错误",e);
+			}
+			
+		}
+
+		public void GateServerStart(string serverIP)
+		{
+            try
+            {
+            	if(serverIP==null||serverIP=="")
+					throw new Exception("serverIP为空,启动监听失败!");
+				IPAddress iPAddress=IPAddress.Parse(serverIP);
+				if(iPAddress==null)
+					throw new Exception("iPAddress为空,启动监听失败!");
+
+				listener=new Socket(AddressFamily.InterNetwork,SocketType.Stream,ProtocolType.Tcp);
+				listener.Bind(new IPEndPoint(iPAddress,port));
+				listener.Listen(1000);
+				listener.BeginAccept(new AsyncCallback(OnConnectRequest),listener);
+			}
+			catch(Exception e)
+			{
+				log.Error("当准备监听服务时发生错误",e);
+				throw new Exception("当准备监听服务时发生错误",e);
+			}
+		}
+		//监听到新的连接请求时的响应函数
+		private void OnConnectRequest(IAsyncResult ar)
+		{
+			Socket listener=(Socket)ar.AsyncState;
+			try
+			{
+				//为新建连接做好准备
+				NewConnection(listener.EndAccept(ar));
+			}
+			catch(Exception e)
+			{
+				throw new Exception("当有新连接进入的时候发生错误",e);
+			}
+			finally
+			{
+				//继续接受连接请求
+				IAsyncResult newAr=listener.BeginAccept(new AsyncCallback(OnConnectRequest),this.listener);
+			}
+		}
+
+		//新连接到来时的处理
+		private void NewConnection(Socket listener)
+		{
+			//串行操作
+			serverEvent.OnConnection(listener,sender);
+			//记下状态信息，等待新连接的处理			
+			ISafeNetworkStream netStream=new SafeNetworkStream(listener);
+			ContextKey key=new ContextKey(netStream,1024);
+			System.IO.Stream s=key.NetStream.NetworkStream;
+			IPEndPoint point=(IPEndPoint)listener.RemoteEndPoint;
+			key.IP=point.Address.ToString();
+			AsyncCallback callback=new RecieveData(this.serverEvent,this.sender,this.contractHelper).OnRecieveData;
+            s.BeginRead(key.Buffer,0,key.Buffer.Length,callback,(object)key);
+		}
+
+		public void Stop()
+		{
+			if(listener!=null)
+				listener.Close();
+		}
+	}
+}

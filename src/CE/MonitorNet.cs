@@ -1,0 +1,28 @@
+using System.Windows.Forms;
+
+namespace Melroro.Valsavik.CE
+{
+	/// <summary>
+	/// MonitorNet 的摘要说明。
+	/// </summary>
+	public class MonitorNet
+	{
+		static MonitorList ml=new MonitorList();
+		public MonitorNet()
+		{
+		}
+		public static MonitorList MonitorForm
+		{
+			get
+			{
+				
+				if(ml.ifShow==false)
+				{
+					ml.InvokeShow();
+					System.Threading.Thread.Sleep(1000);
+				}
+				return ml;
+			}
+		}
+	}
+}
