@@ -70,12 +70,12 @@ namespace Melroro.Valsavik.CE.Core
 
 		public NetMessage(string serviceName)
 		{
-			header=new MessageHeader(serviceName);
+			header=new MessageHeaderForFile(serviceName);
 		}
 
 		public NetMessage(string serviceName,IContract bodyObject)
 		{
-			header=new MessageHeader(serviceName);
+			header=new MessageHeaderForFile(serviceName);
 			if(bodyObject==null)
 				header.MessageBodyLength=0;
 			else

@@ -135,7 +135,7 @@ namespace Melroro.Valsavik.CE
                     content.Append("<configuration>\n");
                     content.Append("\t\t<appSettings/>\n");
                     content.Append("</configuration>\n");
-                    FileUtil.CreateXMLFile(strFullPath, content.ToString());
+                    CEXmlUtil.CreateXMLFile(strFullPath, content.ToString());
                 }
                 if (xmlDoc == null || !CheckFileIsNew())
                 {
