@@ -110,6 +110,11 @@ namespace Melroro.Valsavik.CE
 				//为新建连接做好准备
 				NewConnection(listener.EndAccept(ar));
 			}
+			catch(ObjectDisposedException)
+			{
+				//监听已被Stop关闭，不再接受连接请求
+				listener=null;
+			}
 			catch(Exception e)
 			{
 				throw new Exception("当有新连接进入的时候发生错误",e);
@@ -117,7 +122,8 @@ namespace Melroro.Valsavik.CE
 			finally
 			{
 				//继续接受连接请求
-				IAsyncResult newAr=listener.BeginAccept(new AsyncCallback(OnConnectRequest),this.listener);
+				if(listener!=null)
+					listener.BeginAccept(new AsyncCallback(OnConnectRequest),this.listener);
 			}
 		}
 
@@ -133,7 +139,7 @@ namespace Melroro.Valsavik.CE
 			IPEndPoint point=(IPEndPoint)listener.RemoteEndPoint;
 			key.IP=point.Address.ToString();
 			AsyncCallback callback=new RecieveData(this.serverEvent,this.sender,this.contractHelper).OnRecieveData;
-            s.BeginRead(key.Buffer,0,key.Buffer.Length,callback,(object)key);
+            s.BeginRead(key.Buffer,0,contractHelper.MessageHeaderLength,callback,(object)key);
 		}
 
 		public void Stop()

@@ -155,7 +155,9 @@ namespace Melroro.Valsavik.CE
 				{
 					try
 					{
-						key.NetStream.NetworkStream.BeginRead(key.Buffer,0,key.Buffer.Length,new AsyncCallback(OnRecieveData),(object)key);
+						//只读到本条消息的结尾，下一条消息从消息头读起
+						int size=key.NetMessage==null?contractHelper.MessageHeaderLength:Math.Min(key.Buffer.Length,key.NetMessage.Header.MessageBodyLength-key.BodyPosition);
+						key.NetStream.NetworkStream.BeginRead(key.Buffer,0,size,new AsyncCallback(OnRecieveData),(object)key);
 					}
 					catch(Exception e)
 					{

@@ -155,13 +155,15 @@ namespace Melroro.Valsavik.CE.Core
 					recieveFileStream=File.Create(fileName);
 					e=new NetTransferFileEventArgs(key.NetMessage.Header.MessageBodyLength,0,key,fileName);
 				}
-				RecieveFile(key,offset,size,recieveFileStream,e);
+				if(recieveFileStream!=null)//接收失败后不再写入,808只应答一次
+					RecieveFile(key,offset,size,recieveFileStream,e);
 			}
 			catch(Exception err)
 			{
 				
 				if(recieveFileStream!=null)
 					recieveFileStream.Close();
+				recieveFileStream=null;
 				try
 				{
 					NetTransferFileError error=new NetTransferFileError();

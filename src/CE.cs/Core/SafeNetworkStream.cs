@@ -16,7 +16,7 @@ namespace Melroro.Valsavik.CE.Core
 		public SafeNetworkStream(Socket socket)
 		{
 			this.socket=socket;
-			networkStream=new NetworkStream(socket);
+			networkStream=new NetworkStream(socket,true);
 		}
 
 		public void Flush()

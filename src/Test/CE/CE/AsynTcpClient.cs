@@ -131,7 +131,7 @@ namespace Melroro.Valsavik.CE
 				ContextKey gs = new ContextKey(this.safeNetworkStream, 1024);
 				AsyncCallback recieveData = new AsyncCallback(OnRecievedData);
 				//开始从数据流中异步读取数据
-				gs.NetStream.NetworkStream.BeginRead(gs.Buffer, 0, gs.Buffer.Length, recieveData, gs);
+				gs.NetStream.NetworkStream.BeginRead(gs.Buffer, 0, contractHelper.MessageHeaderLength, recieveData, gs);
 			}
 			catch (Exception se)
 			{
@@ -256,7 +256,9 @@ namespace Melroro.Valsavik.CE
 			{
 				try
 				{
-					if(gs.NetStream.NetworkStream.CanRead)gs.NetStream.NetworkStream.BeginRead  (gs.Buffer, 0, gs.Buffer.Length, new AsyncCallback(OnRecievedData), gs);
+					//只读到本条消息的结尾，下一条消息从消息头读起
+					int size = gs.NetMessage == null ? contractHelper.MessageHeaderLength : Math.Min(gs.Buffer.Length, gs.NetMessage.Header.MessageBodyLength - gs.BodyPosition);
+					if(gs.NetStream.NetworkStream.CanRead)gs.NetStream.NetworkStream.BeginRead  (gs.Buffer, 0, size, new AsyncCallback(OnRecievedData), gs);
 				}
 				catch (Exception me)
 				{
