@@ -58,7 +58,6 @@ namespace Melroro.Valsavik.CE.Tests
 			AsynTcp server=new AsynTcp(port,new TestEvent());
 			server.GateServerStart("127.0.0.1");
 			server.Stop();
-			Thread.Sleep(500);
 			AsynTcpClient client=new AsynTcpClient("127.0.0.1",port,new TestEvent(),null);
 			Assert.Equal(LinkNetWorkState.UnConnect,client.Start());
 		}
