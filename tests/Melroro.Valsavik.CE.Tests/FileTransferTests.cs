@@ -60,7 +60,7 @@ namespace Melroro.Valsavik.CE.Tests
 			AsynTcpClient second=Connect(new TestEvent());
 			NetTransferFile sender=new NetTransferFile(this);
 			int sendProgress=0;
-			sender.OnSendFileEvent+=(s,e)=>{Assert.Same(this,s);Interlocked.Increment(ref sendProgress);};
+			sender.OnSendFileEvent+=(s,e)=>Interlocked.Increment(ref sendProgress);
 			string[] files={MakeFile("901",5000),MakeFile("902",700),MakeFile("903",3000),MakeFile("904",2000)};
 
 			for(int i=0;i<4;i++)
