@@ -15,11 +15,14 @@ namespace Melroro.Valsavik.CE
 		{
 			get
 			{
-				
-				if(ml.ifShow==false)
+				//多个连接同时收到第一条消息时只打开一次窗口
+				lock(ml)
 				{
-					ml.InvokeShow();
-					System.Threading.Thread.Sleep(1000);
+					if(ml.ifShow==false)
+					{
+						ml.InvokeShow();
+						System.Threading.Thread.Sleep(1000);
+					}
 				}
 				return ml;
 			}

@@ -6,9 +6,13 @@ namespace Melroro.Valsavik.CE.Tests
 {
 	public class MonitorTests
 	{
-		private static int Rows(ListView list)
+		/// <summary>行在收到消息的事件之后才加入：等到行数为expected，至多10秒</summary>
+		private static int Rows(ListView list,int expected)
 		{
-			return (int)list.Invoke(new Func<int>(()=>list.Items.Count));
+			int rows=0;
+			for(int i=0;i<100&&(rows=(int)list.Invoke(new Func<int>(()=>list.Items.Count)))!=expected;i++)
+				System.Threading.Thread.Sleep(100);
+			return rows;
 		}
 
 		[Fact]
@@ -34,17 +38,17 @@ namespace Melroro.Valsavik.CE.Tests
 				MonitorList form=MonitorNet.MonitorForm;
 				Assert.True(form.ifShow);
 				ListView list=(ListView)form.Controls[0];
-				Assert.Equal(2,Rows(list));
+				Assert.Equal(2,Rows(list,2));
 				Assert.Equal("服收",list.Invoke(new Func<string>(()=>list.Items[0].SubItems[1].Text)));
 
 				//连接结束，它的那一行随之移除
 				first.SafeNetworkStream.Close();
 				string ended=serverEvent.Left.Take().NetStream.GetStreamHashCode.ToString();
-				Assert.Equal(1,Rows(list));
+				Assert.Equal(1,Rows(list,1));
 				Assert.NotEqual(ended,list.Invoke(new Func<object>(()=>list.Items[0].Tag)));
 
 				list.Invoke(new MethodInvoker(()=>form.Menu.MenuItems[0].MenuItems[0].PerformClick()));
-				Assert.Equal(0,Rows(list));
+				Assert.Equal(0,Rows(list,0));
 			}
 			finally
 			{
