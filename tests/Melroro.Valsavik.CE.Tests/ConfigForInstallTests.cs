@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Runtime.InteropServices;
 using Microsoft.Win32;
 using Xunit;
 
@@ -10,9 +9,6 @@ namespace Melroro.Valsavik.CE.Tests
 	{
 		private const string registryPath="Software\\MELRORO\\VALSAVIK";
 		private string dir=Path.Combine(Path.GetTempPath(),"ce-install-"+Guid.NewGuid().ToString("N"));
-
-		[DllImport("libc")]
-		private static extern int symlink(string target,string link);
 
 		public ConfigForInstallTests()
 		{
@@ -32,9 +28,7 @@ namespace Melroro.Valsavik.CE.Tests
 		{
 			string configPath=dir+"/Client";
 			string appConfig=configPath+"/app.config";
-			//Linux上XmlDocument.Load把\当作路径分隔符，读Client/app.config；Save写名为Client\app.config的文件：让后者指向前者
 			Directory.CreateDirectory(configPath);
-			Assert.Equal(0,symlink(appConfig,configPath+"\\app.config"));
 			File.WriteAllText(appConfig,"<configuration><appSettings>"
 				+"<add key=\"SERVER_PORT\" value=\"4100\" /><add key=\"EXAM_STATE\" value=\"\" />"
 				+"<add key=\"EXAM_ID\" value=\"E1\" /><add key=\"EXAM_ID_OLD\" value=\"E0\" />"
@@ -52,8 +46,9 @@ namespace Melroro.Valsavik.CE.Tests
 			Assert.Equal(1000,config.GetServerMaxLinkCount());
 			Assert.Contains("key=\"MONITOR_PORT\" value=\"\"",File.ReadAllText(appConfig));
 
-			config.Update("EXAM_ID","E2");
 			config.ExamState="1";
+			new ConfigForInstall("ClientPath","/Client").Update("EXAM_ID","E2");
+			Assert.Contains("key=\"EXAM_ID\" value=\"E2\"",File.ReadAllText(appConfig));
 			ConfigForInstall again=new ConfigForInstall("ClientPath","/Client");
 			Assert.Equal("E2",again.ExamId);
 			Assert.Equal("E2",again.Read("EXAM_ID_OLD"));

@@ -95,7 +95,7 @@ namespace Melroro.Valsavik.CE
             try
             {
                 string configFullName = "";
-                configFullName = ConfigPath + "\\app.config";
+                configFullName = Path.Combine(ConfigPath, "app.config");
                 if (xmlDoc == null)
                 {
                     xmlDoc = new XmlDocument();
@@ -506,7 +506,7 @@ namespace Melroro.Valsavik.CE
             try
             {
                 string configFullName = "";
-                configFullName = ConfigPath + "\\app.config";
+                configFullName = Path.Combine(ConfigPath, "app.config");
                 if (xmlDoc == null)
                 {
                     xmlDoc = new XmlDocument();
