@@ -100,7 +100,14 @@ namespace Melroro.Valsavik.CE
 		public bool ifShow=false;
 		public void InvokeShow()
 		{
-			this.ExceuteMethodShow.BeginInvoke(null,null);
+			//窗口在自己的线程上打开，不占线程池：收消息的回调都在线程池上
+			System.Threading.Thread showThread=new System.Threading.Thread(new System.Threading.ThreadStart(this.ExceuteShow));
+			showThread.IsBackground=true;
+			showThread.Start();
+		}
+		private void ExceuteShow()
+		{
+			this.ExceuteMethodShow();
 		}
 
 		#region Windows 窗体设计器生成的代码
