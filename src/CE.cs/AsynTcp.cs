@@ -105,10 +105,12 @@ namespace Melroro.Valsavik.CE
 		private void OnConnectRequest(IAsyncResult ar)
 		{
 			Socket listener=(Socket)ar.AsyncState;
+			Socket client=null;
 			try
 			{
 				//为新建连接做好准备
-				NewConnection(listener.EndAccept(ar));
+				client=listener.EndAccept(ar);
+				NewConnection(client);
 			}
 			catch(ObjectDisposedException)
 			{
@@ -117,7 +119,10 @@ namespace Melroro.Valsavik.CE
 			}
 			catch(Exception e)
 			{
-				throw new Exception("当有新连接进入的时候发生错误",e);
+				//关闭出错的连接，照常接受下一个连接请求
+				log.Error("当有新连接进入的时候发生错误",e);
+				if(client!=null)
+					client.Close();
 			}
 			finally
 			{

@@ -66,6 +66,12 @@ namespace Melroro.Valsavik.CE
 				#region 处理接收到的数据
 				if(key.NetMessage==null)//如果读缓冲区为空，则解析新的消息头
 				{
+					//消息头可能分几次到达：收齐之前BodyPosition记已收到的头字节数
+					key.BodyPosition+=nBytes;
+					if(key.BodyPosition<contractHelper.MessageHeaderLength)
+						return;
+					nBytes=key.BodyPosition;
+					key.BodyPosition=0;
 					key.NetMessage=new NetMessage();
 					key.NetMessage.Header=contractHelper.ParseMessageHeader(key.Buffer,0);
 					
@@ -147,7 +153,6 @@ namespace Melroro.Valsavik.CE
 				log.Error("接受网络",e);
 				key.NetStream.NetworkStream.Flush();
 				key.NetStream.NetworkStream.Close();
-				throw new Exception("当接收信息时发生错误",e);
 			}
 			finally
 			{
@@ -156,15 +161,14 @@ namespace Melroro.Valsavik.CE
 					try
 					{
 						//只读到本条消息的结尾，下一条消息从消息头读起
-						int size=key.NetMessage==null?contractHelper.MessageHeaderLength:Math.Min(key.Buffer.Length,key.NetMessage.Header.MessageBodyLength-key.BodyPosition);
-						key.NetStream.NetworkStream.BeginRead(key.Buffer,0,size,new AsyncCallback(OnRecieveData),(object)key);
+						int size=key.NetMessage==null?contractHelper.MessageHeaderLength-key.BodyPosition:Math.Min(key.Buffer.Length,key.NetMessage.Header.MessageBodyLength-key.BodyPosition);
+						key.NetStream.NetworkStream.BeginRead(key.Buffer,key.NetMessage==null?key.BodyPosition:0,size,new AsyncCallback(OnRecieveData),(object)key);
 					}
 					catch(Exception e)
 					{
 						key.BodyPosition=0;
 						key.NetMessage=null;
 						log.Error("循环接受",e);
-						throw new Exception("循环接受发送的信息时出错",e);
 					}
 				}
 				else

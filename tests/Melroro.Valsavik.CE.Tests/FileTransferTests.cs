@@ -77,6 +77,11 @@ namespace Melroro.Valsavik.CE.Tests
 			}
 			Assert.True(sendProgress>=5);
 			Assert.True(serverEvent.FileProgress>=8);
+
+			//排队发送失败：错误记入日志
+			string missing=Path.Combine(dir,"909");
+			sender.SendFile(new MessageHeaderForFile("909"),missing,first.SafeNetworkStream);
+			Assert.True(TestEvent.Logged(missing+"文件不存在"));
 		}
 
 		[Fact]

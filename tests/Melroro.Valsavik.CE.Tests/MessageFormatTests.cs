@@ -1,3 +1,7 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Runtime.Serialization;
 using System.Text;
 using Melroro.Valsavik.CE;
 using Melroro.Valsavik.CE.Core;
@@ -28,6 +32,21 @@ namespace Melroro.Valsavik.CE.Tests
 
 			data[1]=(byte)'#';
 			Assert.False(helper.ValidateMessageToken(helper.ParseMessageHeader(data,0)));
+		}
+
+		[Fact]
+		public void ObjectBodiesReadBackContractsOnly()
+		{
+			NetTransferFileError error=new NetTransferFileError();
+			error.NetError=new IOException("磁盘已满",new UnauthorizedAccessException("只读"));
+			NetMessage message=new NetMessage(new MessageHeaderForFile("808"),error);
+			NetTransferFileError back=(NetTransferFileError)SerializeHelper.DeserializeBytes(message);
+			Assert.Equal("只读",back.NetError.InnerException.Message);
+
+			//不是契约类的消息体不还原
+			message.Body=SerializeHelper.SerializeObject(new ArrayList(new object[]{"a",1}),FormatterType.BinaryF);
+			message.Header.MessageBodyLength=message.Body.Length;
+			Assert.Throws<SerializationException>(()=>SerializeHelper.DeserializeBytes(message));
 		}
 	}
 }

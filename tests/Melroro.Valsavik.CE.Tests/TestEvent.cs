@@ -6,6 +6,9 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Melroro.Valsavik.CE.Core;
+using log4net.Appender;
+using log4net.Config;
+using log4net.Core;
 
 namespace Melroro.Valsavik.CE.Tests
 {
@@ -29,9 +32,29 @@ namespace Melroro.Valsavik.CE.Tests
 		public string FileDir=Path.GetTempPath();
 		/// <summary>服务端收到消息后接连回复几条S_LOGIN_RE，消息体不变</summary>
 		public int Replies;
+		/// <summary>前几次OnConnection、OnRecieveData抛出异常，如调用方的处理出错</summary>
+		public int FailConnections,FailMessages;
 
 		private TestEvent shared;
 		private NetTransferFile transferFile=new NetTransferFile(null);
+
+		/// <summary>库记入日志的错误</summary>
+		public static readonly MemoryAppender Log=new MemoryAppender();
+
+		static TestEvent()
+		{
+			BasicConfigurator.Configure(Log);
+		}
+
+		/// <summary>等到有一条错误日志的异常含text，至多10秒</summary>
+		public static bool Logged(string text)
+		{
+			for(int i=0;i<100;i++,Thread.Sleep(100))
+				foreach(LoggingEvent e in Log.GetEvents())
+					if(e.ExceptionObject!=null&&e.GetExceptionString().Contains(text))
+						return true;
+			return false;
+		}
 
 		public TestEvent()
 		{
@@ -49,6 +72,8 @@ namespace Melroro.Valsavik.CE.Tests
 
 		public void OnConnection(Socket sock,object sender)
 		{
+			if(Interlocked.Decrement(ref shared.FailConnections)>=0)
+				throw new Exception("OnConnection出错");
 			Interlocked.Increment(ref shared.Connections);
 		}
 
@@ -59,6 +84,8 @@ namespace Melroro.Valsavik.CE.Tests
 
 		public void OnRecieveData(ContextKey key,object sender)
 		{
+			if(Interlocked.Decrement(ref shared.FailMessages)>=0)
+				throw new Exception("OnRecieveData出错");
 			shared.Messages.Add(new Got{Message=key.NetMessage,IP=key.IP,Time=key.ReciveOverTime});
 			for(int i=0;i<shared.Replies;i++)
 				key.NetStream.Write(new NetMessage(new MessageHeaderForFile(CommuInstruction.S_LOGIN_RE),key.NetMessage.Body));

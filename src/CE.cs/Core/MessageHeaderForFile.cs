@@ -372,6 +372,10 @@ namespace Melroro.Valsavik.CE.Core
 			header.Result=this.Result;
 			header.NowState=this.NowState;
 			header.SeatId=this.SeatId;
+			header.CorrelationID=this.CorrelationID;
+			header.ServiceType=this.ServiceType;
+			header.DelReady=this.DelReady;
+			header.DelComplete=this.DelComplete;
 
 			return header;
 		}

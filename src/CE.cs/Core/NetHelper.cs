@@ -56,7 +56,7 @@ namespace Melroro.Valsavik.CE.Core
 				cSize=size-totalSize;
                 revSize=stream.Read(buff,currentOffset,cSize);
 				if(revSize<=0)
-					break;
+					throw new Exception("连接已断开，数据未接收完整");
 				currentOffset+=revSize;
 				totalSize+=revSize;
 			}

@@ -1,9 +1,11 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
+using log4net;
 
 namespace Melroro.Valsavik.CE.Core
 {
@@ -20,6 +22,7 @@ namespace Melroro.Valsavik.CE.Core
 		private event SendFileHandle onSendFile;
 		#endregion
 
+		private static readonly ILog log=LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 		private static Queue queueSendFileObject=new Queue();
 		private static int MaxSameSendCount=10;
 		private static int NowSameSendCount=0;
@@ -47,6 +50,9 @@ namespace Melroro.Valsavik.CE.Core
 			this.header=(IMessageHeader)header.Clone();
 			this.fileName=fileName;
 			this.netStream=netStream;
+			//同样计入正在发送的文件数，SendFile1结束时减去
+			lock(queueSendFileObject)
+				NowSameSendCount++;
 			SendFile1(header,fileName,netStream);
 		}
 
@@ -59,14 +65,29 @@ namespace Melroro.Valsavik.CE.Core
 				int thisSendCount=MaxSameSendCount-NowSameSendCount;
 				for(int i=0;i<thisSendCount;i++)
 				{
-					if(queueSendFileObject.Count<=i)
+					if(queueSendFileObject.Count==0)
 					{
 						break;
 					}
 					NowSameSendCount++;
 					NetTransferFile transferObject=(NetTransferFile)queueSendFileObject.Dequeue();
-					transferObject.onSendFile.BeginInvoke(transferObject.header,transferObject.fileName,transferObject.netStream,null,null);
+					transferObject.onSendFile.BeginInvoke(transferObject.header,transferObject.fileName,transferObject.netStream,new AsyncCallback(EndSendFile),transferObject.onSendFile);
 				}
+			}
+		}
+
+		/// <summary>
+		/// 排队发送的文件发送结束，发送失败时记录日志
+		/// </summary>
+		private static void EndSendFile(IAsyncResult ar)
+		{
+			try
+			{
+				((SendFileHandle)ar.AsyncState).EndInvoke(ar);
+			}
+			catch(Exception e)
+			{
+				log.Error("文件传输",e);
 			}
 		}
 		#region 内部变量
@@ -129,7 +150,7 @@ namespace Melroro.Valsavik.CE.Core
 				{
 					if(file!=null)
 						file.Close();
-					lock(oLock)
+					lock(queueSendFileObject)
                     {
                         NowSameSendCount--;
                     }

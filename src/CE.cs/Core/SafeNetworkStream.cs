@@ -33,7 +33,20 @@ namespace Melroro.Valsavik.CE.Core
 
 		public void BeginWrite(byte[] buffer,int offset,int size)
 		{
-			networkStream.BeginWrite(buffer,offset,size,new AsyncCallback(networkStream.EndWrite),null);
+			networkStream.BeginWrite(buffer,offset,size,new AsyncCallback(EndWrite),null);
+		}
+
+		private void EndWrite(IAsyncResult ar)
+		{
+			try
+			{
+				networkStream.EndWrite(ar);
+			}
+			catch(Exception)
+			{
+				//写入失败说明连接已断开，关闭本连接
+				Close();
+			}
 		}
 
 		public void Write(byte[] buffer,int offset,int size)

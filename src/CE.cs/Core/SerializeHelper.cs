@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Soap;
 using System.Runtime.Serialization;
@@ -13,6 +14,8 @@ namespace Melroro.Valsavik.CE.Core
 				formatter=  new BinaryFormatter ();
 			else
 				formatter=  new SoapFormatter  ();
+			//只还原消息体的契约类和其中的异常
+			formatter.Binder=new ContractBinder();
 
 			MemoryStream stream=new MemoryStream(buff,index,count);
 			object obj=formatter.Deserialize(stream);
@@ -68,6 +71,20 @@ namespace Melroro.Valsavik.CE.Core
 			for(int i=0;i<tempBuff.Length;i++)
 				buff[offset+i]=tempBuff[i];
 		
+		}
+
+		/// <summary>
+		/// 反序列化时只允许IContract契约类和异常类，其余类型一律拒绝
+		/// </summary>
+		private sealed class ContractBinder:SerializationBinder
+		{
+			public override Type BindToType(string assemblyName,string typeName)
+			{
+				Type type=Type.GetType(typeName+", "+assemblyName);
+				if(type==null||!(typeof(IContract).IsAssignableFrom(type)||typeof(Exception).IsAssignableFrom(type)))
+					throw new SerializationException("消息体中不允许的类型:"+typeName);
+				return type;
+			}
 		}
 	}
 }

@@ -58,8 +58,12 @@ namespace Melroro.Valsavik.CE
 		public LinkNetWorkState Start()
 		{
 			this.linkState = LinkNetWorkState.Connecting;
+			ifWaite = 1;
 			try
 			{
+				//关闭上一次Start创建的SOCKET
+				if(sockNow != null)
+					sockNow.Close();
 				//创建要连接的SOCKET
 				sockNow = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
 				//创建要连接的结点
@@ -97,14 +101,16 @@ namespace Melroro.Valsavik.CE
 			Socket _sockNow = (Socket)ar.AsyncState;
 			try
 			{
+				//结束连接操作，连接失败时抛出异常
+				_sockNow.EndConnect(ar);
 				//如果连接成功
 				if(_sockNow.Connected)
 				{
-					ifWaite= 2;
 					this.linkState = LinkNetWorkState.Connected;
 					clientEvent.OnConnection(_sockNow,sender);
 
 					SetupRecieveCallback(_sockNow);
+					ifWaite= 2;
 				}
 				else
 				{
@@ -115,6 +121,9 @@ namespace Melroro.Valsavik.CE
 			catch(Exception e)
 			{
 				log.Error("客户端开始连接服务器",e);
+				_sockNow.Close();
+				this.linkState = LinkNetWorkState.UnConnect;
+				ifWaite= 3;
 			}
 		}
 
@@ -178,6 +187,12 @@ namespace Melroro.Valsavik.CE
 				//每次开始获取数据需要解码
 				if(gs.NetMessage == null)
 				{
+					//消息头可能分几次到达：收齐之前BodyPosition记已收到的头字节数
+					gs.BodyPosition += nBytesRead;
+					if(gs.BodyPosition < contractHelper.MessageHeaderLength)
+						return;
+					nBytesRead = gs.BodyPosition;
+					gs.BodyPosition = 0;
 					gs.NetMessage = new NetMessage();
 					//解析客户端信息的包头
 					gs.NetMessage.Header = contractHelper.ParseMessageHeader(gs.Buffer, 0);
@@ -250,15 +265,14 @@ namespace Melroro.Valsavik.CE
 				gs.NetMessage = null;
 				gs.Flag = 0;
 				log.Error("客户端接受信息",me);
-				throw new Exception("客户端当接收信息时发生错误",me);
 			}
 			finally
 			{
 				try
 				{
 					//只读到本条消息的结尾，下一条消息从消息头读起
-					int size = gs.NetMessage == null ? contractHelper.MessageHeaderLength : Math.Min(gs.Buffer.Length, gs.NetMessage.Header.MessageBodyLength - gs.BodyPosition);
-					if(gs.NetStream.NetworkStream.CanRead)gs.NetStream.NetworkStream.BeginRead  (gs.Buffer, 0, size, new AsyncCallback(OnRecievedData), gs);
+					int size = gs.NetMessage == null ? contractHelper.MessageHeaderLength - gs.BodyPosition : Math.Min(gs.Buffer.Length, gs.NetMessage.Header.MessageBodyLength - gs.BodyPosition);
+					if(gs.NetStream.NetworkStream.CanRead)gs.NetStream.NetworkStream.BeginRead  (gs.Buffer, gs.NetMessage == null ? gs.BodyPosition : 0, size, new AsyncCallback(OnRecievedData), gs);
 				}
 				catch (Exception me)
 				{
@@ -267,7 +281,6 @@ namespace Melroro.Valsavik.CE
 					gs.NetMessage = null;
 					gs.Flag = 0;
 					log.Error("客户端继续监听",me);
-					throw me;
 				}
 			}
 		}
@@ -278,7 +291,21 @@ namespace Melroro.Valsavik.CE
 		/// <param name="netMessage">要发送的数据</param>
 		public void Send(NetMessage netMessage)
 		{
-			this.asynTcpClientSendEvent.BeginInvoke(netMessage,null,null);
+			this.asynTcpClientSendEvent.BeginInvoke(netMessage,new AsyncCallback(OnSend),null);
+		}
+		/// <summary>
+		/// 异步发送结束，发送失败时记录日志
+		/// </summary>
+		private void OnSend(IAsyncResult ar)
+		{
+			try
+			{
+				this.asynTcpClientSendEvent.EndInvoke(ar);
+			}
+			catch(Exception e)
+			{
+				log.Error("客户端发送数据",e);
+			}
 		}
 		/// <summary>
 		/// 异步发送数据
@@ -286,10 +313,10 @@ namespace Melroro.Valsavik.CE
 		/// <param name="netMessage">要发送的数据</param>
 		public void AsynSend(NetMessage netMessage)
 		{
+			if(sockNow == null || !sockNow.Connected)
+				throw new Exception("Must be connected to Send a message");
 			lock(safeNetworkStream)
 			{
-				if(sockNow == null || !sockNow.Connected)
-					throw new Exception("Must be connected to Send a message");
 				safeNetworkStream.Write(netMessage);
 				System.Threading.Thread.Sleep(20);
 			}
