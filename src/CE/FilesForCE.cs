@@ -198,11 +198,14 @@ namespace Melroro.Valsavik.CE
 				CloseHandle(_openHandle);
 				_openHandle=IntPtr.Zero;
 			}
-			_openHandle = CreateFile(path, FileAccess.GENERIC_WRITE, FileShare.FILE_SHARE_READ|FileShare.FILE_SHARE_WRITE,
+			_openHandle = CreateFile(path, FileAccess.GENERIC_READ|FileAccess.GENERIC_WRITE, FileShare.FILE_SHARE_READ|FileShare.FILE_SHARE_WRITE,
 				0, CreationDisposition.OPEN_EXISTING, FlagsAndAttributes.FILE_FLAG_WRITE_THROUGH, 0);
 			if (_openHandle.ToInt32() == INVALID_HANDLE_VALUE)
 				return null;
-			return new FileStream(_openHandle, System.IO.FileAccess.ReadWrite);
+			FileStream stream = new FileStream(_openHandle, System.IO.FileAccess.ReadWrite);
+			//句柄交给返回的FileStream，由它关闭
+			_openHandle = IntPtr.Zero;
+			return stream;
 		}
 		#endregion
 	}

@@ -28,13 +28,16 @@ namespace Melroro.Valsavik.CE.Tests
 		{
 			string configPath=dir+"/Client";
 			string appConfig=configPath+"/app.config";
+			//app.config还不存在：Update不写，Read出错；文件建好之后照常读写
+			ConfigForInstall config=new ConfigForInstall("ClientPath","/Client");
+			config.Update("EXAM_ID","E9");
+			Assert.ThrowsAny<IOException>(()=>config.Read("SERVER_PORT"));
 			Directory.CreateDirectory(configPath);
-			File.WriteAllText(appConfig,"<configuration><appSettings>"
+			File.WriteAllText(appConfig,"<configuration><appSettings><!-- 服务器 -->"
 				+"<add key=\"SERVER_PORT\" value=\"4100\" /><add key=\"EXAM_STATE\" value=\"\" />"
 				+"<add key=\"EXAM_ID\" value=\"E1\" /><add key=\"EXAM_ID_OLD\" value=\"E0\" />"
 				+"</appSettings></configuration>");
 
-			ConfigForInstall config=new ConfigForInstall("ClientPath","/Client");
 			Assert.Equal(configPath,config.ConfigPath);
 			Assert.Equal(configPath+"\\Data\\Place\\",config.GetDataRoot());
 			Assert.Equal(configPath+"\\Image\\",config.GetImagePath());
@@ -51,7 +54,7 @@ namespace Melroro.Valsavik.CE.Tests
 			Assert.Contains("key=\"EXAM_ID\" value=\"E2\"",File.ReadAllText(appConfig));
 			ConfigForInstall again=new ConfigForInstall("ClientPath","/Client");
 			Assert.Equal("E2",again.ExamId);
-			Assert.Equal("E2",again.Read("EXAM_ID_OLD"));
+			Assert.Equal("E0",again.Read("EXAM_ID_OLD"));
 			Assert.True(again.IsPermitted("2"));
 			Assert.False(again.IsPermitted("1"));
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Melroro.Netsaf.Exceptions;
 using Xunit;
 
 namespace Melroro.Valsavik.CE.Tests
@@ -21,14 +22,14 @@ namespace Melroro.Valsavik.CE.Tests
 		private static void Write(string settings)
 		{
 			File.WriteAllText(file,"<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<configuration>\n<appSettings>\n"+settings+"</appSettings>\n"
-				+"<CheckFileList><File Name=\"Paper.xml\" /><File Name=\"Answer.xml\" /></CheckFileList>\n</configuration>\n");
+				+"<CheckFileList><!-- 考试数据文件 --><File Name=\"Paper.xml\" /><File Name=\"Answer.xml\" /></CheckFileList>\n</configuration>\n");
 			Config.ReloadXmlDoc();
 		}
 
 		[Fact]
 		public void ReadUpdateTypedPropertiesAndDataFiles()
 		{
-			Write("<add key=\"SERVER_IP\" value=\"127.0.0.1\" />\n<add key=\"SERVER_PORT\" value=\"4000\" />\n<add key=\"EXAM_STATE\" value=\"2\" />\n");
+			Write("<!-- 服务器 -->\n<add key=\"SERVER_IP\" value=\"127.0.0.1\" />\n<add key=\"SERVER_PORT\" value=\"4000\" />\n<add key=\"EXAM_STATE\" value=\"2\" />\n");
 			Assert.Equal("127.0.0.1",Config.Read("server_ip"));
 			Assert.Equal(4000,Config.ServerPort);
 
@@ -56,6 +57,23 @@ namespace Melroro.Valsavik.CE.Tests
 			Assert.True(Config.ControlIsReadOnly);
 			Assert.Equal("0",Config.ModifyButtonVisible);
 			Assert.Equal(1000,Config.GetServerMaxLinkCount());
+		}
+
+		[Fact]
+		public void UpdateFailsWhenTheBackupCannotBeWritten()
+		{
+			string backup="\\BackUp_"+file;
+			//备份名是一个目录，Mono把文件复制进目录，而目录里已有同名目录：备份写不出
+			File.Delete(backup);
+			Directory.CreateDirectory(backup+"/"+file);
+			try
+			{
+				Assert.Throws<AppException>(()=>Config.Update("EXAM_ID","E-8"));
+			}
+			finally
+			{
+				Directory.Delete(backup,true);
+			}
 		}
 
 		[Fact]

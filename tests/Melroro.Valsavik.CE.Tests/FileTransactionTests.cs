@@ -47,6 +47,37 @@ namespace Melroro.Valsavik.CE.Tests
 		}
 
 		[Fact]
+		public void SubmitAndRollbackReportAFileTheyCannotCopy()
+		{
+			//备份文件名超出文件名长度的限制，写不出备份
+			string longName=new string('x',250)+".xml";
+			Hashtable files=new Hashtable();
+			files.Add(longName,new ReaderWriterLock());
+			File.WriteAllText(longName,"第一版");
+			try
+			{
+				Assert.False(CEFileTransaction.Submit(files));
+			}
+			finally
+			{
+				File.Delete(longName);
+			}
+
+			//主文件所在的目录不存在，恢复不了主文件
+			files=new Hashtable();
+			files.Add("missing/"+main,new ReaderWriterLock());
+			File.WriteAllText("missing"+backup,"第一版");
+			try
+			{
+				Assert.False(CEFileTransaction.Rollback(files));
+			}
+			finally
+			{
+				File.Delete("missing"+backup);
+			}
+		}
+
+		[Fact]
 		public void FilesCheckWritesRestoresAndRefreshesBackups()
 		{
 			ArrayList files=new ArrayList();

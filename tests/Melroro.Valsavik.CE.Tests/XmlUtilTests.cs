@@ -24,8 +24,8 @@ namespace Melroro.Valsavik.CE.Tests
 		public void FindsNodesAndChecksTheCode()
 		{
 			string path=Path.Combine(dir,"paper.xml");
-			string code=FileTransactionTests.WriteCoded(path,"<Paper Id=\"P1\"><Question No=\"1\" /><Question No=\"2\" /><Ref Src=\"a.jpg\" /></Paper>"
-				+"<Paper Id=\"P2\"><Ref Src=\"b.jpg\" /></Paper>");
+			string code=FileTransactionTests.WriteCoded(path,"<!-- 试卷 --><Paper Id=\"P1\"><Question No=\"1\" /><Question No=\"2\" /><Ref Src=\"a.jpg\" /></Paper>"
+				+"<!-- 第二套 --><Paper Id=\"P2\"><Ref Src=\"b.jpg\" /></Paper>");
 			XmlDocument doc=CEXmlUtil.OpenXmlDoc(path);
 
 			Assert.Equal("P2",CEXmlUtil.GetNodeSingleAttribute(CEXmlUtil.GetXmlNode(doc,"Paper","Id","P2"),"Id"));

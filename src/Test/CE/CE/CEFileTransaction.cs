@@ -76,6 +76,7 @@ namespace Melroro.Valsavik.CE
 						catch(Exception e)
 						{
 							log.Error("文件提交",e);
+							return false;
 						}
 						finally
 						{
@@ -147,6 +148,7 @@ namespace Melroro.Valsavik.CE
 						catch(Exception e)
 						{
 							log.Error("文件事务回滚",e);
+							return false;
 						}
 						finally
 						{

@@ -88,6 +88,8 @@ namespace Melroro.Valsavik.CE
 							foreach(XmlNode child in childList)
 							{
 								XmlAttributeCollection attributes = child.Attributes;
+								//注释、文本等节点没有属性
+								if(attributes != null)
 								foreach(XmlAttribute attr in attributes)
 								{
 									if(attr.LocalName == attributeName && attr.Value == attributeValue)
@@ -108,9 +110,9 @@ namespace Melroro.Valsavik.CE
 				}
 				else
 				{
-					//如果节点名称不符，就判断该节点的第一个子节点
+					//如果节点名称不符，就判断该节点的第一个子元素节点
 					if (startNode.HasChildNodes)
-						return GetXmlNode(startNode.FirstChild,nodeName,attributeName,attributeValue);
+						return GetXmlNode(startNode.SelectSingleNode("*"),nodeName,attributeName,attributeValue);
 					else
 						return null;
 				}
@@ -244,14 +246,20 @@ namespace Melroro.Valsavik.CE
 			if (File.Exists(fullName))
 				return false;
 			FileStream fs = File.Create(fullName);
-			string filecontent = "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n" + 
-				"<ManageredExaminee Project=\"Melroro VALSAVIK\" Ver=\"1.0\" Generated=\"2006-02-23T09:25:03\">\n" + 
-				"</ManageredExaminee>";
-			byte[] content = new System.Text.UTF8Encoding(true).GetBytes(filecontent);
-			fs.Write(content,0,content.Length);
-			fs.Flush();
-			fs.Close();
-			return true;
+			try
+			{
+				string filecontent = "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n" + 
+					"<ManageredExaminee Project=\"Melroro VALSAVIK\" Ver=\"1.0\" Generated=\"2006-02-23T09:25:03\">\n" + 
+					"</ManageredExaminee>";
+				byte[] content = new System.Text.UTF8Encoding(true).GetBytes(filecontent);
+				fs.Write(content,0,content.Length);
+				fs.Flush();
+				return true;
+			}
+			finally
+			{
+				fs.Close();
+			}
 		}
 		/// <summary>
 		/// 创建文件

@@ -42,7 +42,8 @@ namespace Melroro.Valsavik.CE
                     try
                     {
                         UpdateMethod(strKey, strValue, configFullName);
-                        CEFileTransaction.Submit(files);
+                        if (!CEFileTransaction.Submit(files))
+                            throw new AppException("备份配置文件ExamApp.config出错!");
                     }
                     catch (Exception e)
                     {
@@ -91,8 +92,8 @@ namespace Melroro.Valsavik.CE
                     string value = "";
                     foreach (XmlNode node in nodes)
                     {
-                        XmlElement xe = (XmlElement)node;
-                        if (xe.GetAttribute("key").ToLower() == strKey.ToLower())
+                        XmlElement xe = node as XmlElement;
+                        if (xe != null && xe.GetAttribute("key").ToLower() == strKey.ToLower())
                         {
                             value = xe.GetAttribute("value");
                             break;
@@ -147,8 +148,8 @@ namespace Melroro.Valsavik.CE
                 XmlNodeList nodes = xmlDoc.SelectSingleNode("/configuration/appSettings").ChildNodes;
                 foreach (XmlNode node in nodes)
                 {
-                    XmlElement xe = (XmlElement)node;
-                    if (xe.GetAttribute("key") == strKey)
+                    XmlElement xe = node as XmlElement;
+                    if (xe != null && xe.GetAttribute("key").ToLower() == strKey.ToLower())
                     {
                         found = true;
                         xe.SetAttribute("value", strValue);
@@ -243,8 +244,8 @@ namespace Melroro.Valsavik.CE
                     {
                         foreach (XmlNode node in nodes)
                         {
-                            XmlElement xe = (XmlElement)node;
-                            string name = xe.GetAttribute("Name");
+                            XmlElement xe = node as XmlElement;
+                            string name = xe == null ? string.Empty : xe.GetAttribute("Name");
                             if (name != string.Empty)
                             {
                                 files.Add(name);

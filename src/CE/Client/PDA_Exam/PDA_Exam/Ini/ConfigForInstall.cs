@@ -65,22 +65,24 @@ namespace Melroro.Valsavik.CE
         }
         public static string GetRegisterKeyValue(string key)
         {
-            RegistryKey rk = Registry.LocalMachine.OpenSubKey("Software\\MELRORO\\VALSAVIK", true);
-            if (rk != null)
-                if (rk.GetValue(key) == null)
-                    return "";
+            using (RegistryKey rk = Registry.LocalMachine.OpenSubKey("Software\\MELRORO\\VALSAVIK", false))
+                if (rk != null)
+                    if (rk.GetValue(key) == null)
+                        return "";
+                    else
+                        return rk.GetValue(key).ToString();
                 else
-                    return rk.GetValue(key).ToString();
-            else
-                return "";
+                    return "";
             
         }
         public static bool SetRegisterKeyValue(string key, string keyValue)
         {
-            RegistryKey rk =Registry. LocalMachine.OpenSubKey("Software\\MELRORO\\VALSAVIK", true);
-            if (rk != null)
-                rk.SetValue(key, keyValue);
-            return true;
+            using (RegistryKey rk =Registry. LocalMachine.OpenSubKey("Software\\MELRORO\\VALSAVIK", true))
+            {
+                if (rk != null)
+                    rk.SetValue(key, keyValue);
+                return rk != null;
+            }
         }
         #region IConfigOpter 成员
         public void ReloadXmlDoc()
@@ -98,20 +100,22 @@ namespace Melroro.Valsavik.CE
                 configFullName = Path.Combine(ConfigPath, "app.config");
                 if (xmlDoc == null)
                 {
-                    xmlDoc = new XmlDocument();
+                    //文件读入成功后才缓存
+                    XmlDocument doc = new XmlDocument();
                     if (!File.Exists(configFullName))
                     {
                         return;
                     }
-                    xmlDoc.Load(configFullName);
+                    doc.Load(configFullName);
+                    xmlDoc = doc;
                 }
 
                 bool found = false;
                 XmlNodeList nodes = xmlDoc.SelectSingleNode("/configuration/appSettings").ChildNodes;
                 foreach (XmlNode node in nodes)
                 {
-                    XmlElement xe = (XmlElement)node;
-					if (xe.GetAttribute("key").IndexOf(strKey) !=-1)
+                    XmlElement xe = node as XmlElement;
+					if (xe != null && xe.GetAttribute("key").ToLower() == strKey.ToLower())
                     {
                         found = true;
                         xe.SetAttribute("value", strValue);
@@ -503,22 +507,26 @@ namespace Melroro.Valsavik.CE
         }
         public string Read(string strKey)
         {
+            //读时可能补写缺少的键，与Update同用写锁
+            rwLock.AcquireWriterLock(-1);
             try
             {
                 string configFullName = "";
                 configFullName = Path.Combine(ConfigPath, "app.config");
                 if (xmlDoc == null)
                 {
-                    xmlDoc = new XmlDocument();
-                    xmlDoc.Load(configFullName);
+                    //文件读入成功后才缓存
+                    XmlDocument doc = new XmlDocument();
+                    doc.Load(configFullName);
+                    xmlDoc = doc;
                 }
                     XmlNodeList nodes = xmlDoc.SelectSingleNode("/configuration/appSettings").ChildNodes;
                     bool found = false;
                     string value = "";
                     foreach (XmlNode node in nodes)
                     {
-                        XmlElement xe = (XmlElement)node;
-                        if (xe.GetAttribute("key").ToLower() == strKey.ToLower())
+                        XmlElement xe = node as XmlElement;
+                        if (xe != null && xe.GetAttribute("key").ToLower() == strKey.ToLower())
                         {
                             found = true;
                             value = xe.GetAttribute("value");
@@ -544,6 +552,10 @@ namespace Melroro.Valsavik.CE
             {
                 System.Console.WriteLine(e.ToString());
                 return "";
+            }
+            finally
+            {
+                rwLock.ReleaseLock();
             }
         }
         #endregion
