@@ -133,15 +133,15 @@ namespace Melroro.Valsavik.CE
 		}
 
 		//新连接到来时的处理
-		private void NewConnection(Socket listener)
+		private void NewConnection(Socket client)
 		{
 			//串行操作
-			serverEvent.OnConnection(listener,sender);
+			serverEvent.OnConnection(client,sender);
 			//记下状态信息，等待新连接的处理			
-			ISafeNetworkStream netStream=new SafeNetworkStream(listener);
+			ISafeNetworkStream netStream=new SafeNetworkStream(client);
 			ContextKey key=new ContextKey(netStream,1024);
 			System.IO.Stream s=key.NetStream.NetworkStream;
-			IPEndPoint point=(IPEndPoint)listener.RemoteEndPoint;
+			IPEndPoint point=(IPEndPoint)client.RemoteEndPoint;
 			key.IP=point.Address.ToString();
 			AsyncCallback callback=new RecieveData(this.serverEvent,this.sender,this.contractHelper).OnRecieveData;
             s.BeginRead(key.Buffer,0,contractHelper.MessageHeaderLength,callback,(object)key);

@@ -137,10 +137,10 @@ namespace Melroro.Valsavik.CE
 			{
 				this.safeNetworkStream = new SafeNetworkStream(sock);
 				//创建包括套接字的内容
-				ContextKey gs = new ContextKey(this.safeNetworkStream, 1024);
+				ContextKey key = new ContextKey(this.safeNetworkStream, 1024);
 				AsyncCallback recieveData = new AsyncCallback(OnRecievedData);
 				//开始从数据流中异步读取数据
-				gs.NetStream.NetworkStream.BeginRead(gs.Buffer, 0, contractHelper.MessageHeaderLength, recieveData, gs);
+				key.NetStream.NetworkStream.BeginRead(key.Buffer, 0, contractHelper.MessageHeaderLength, recieveData, key);
 			}
 			catch (Exception se)
 			{
@@ -155,9 +155,9 @@ namespace Melroro.Valsavik.CE
 		public void OnRecievedData(IAsyncResult ar)
 		{
 			//获取接受者从异步读取数据方法传过来的信息
-			ContextKey gs=(ContextKey)ar.AsyncState;
-			int nKey = gs.NetStream.GetHashCode();
-			if(!gs.NetStream.NetworkStream.CanRead)
+			ContextKey key=(ContextKey)ar.AsyncState;
+			int nKey = key.NetStream.GetHashCode();
+			if(!key.NetStream.NetworkStream.CanRead)
 			{
 				return;
 			}
@@ -166,13 +166,13 @@ namespace Melroro.Valsavik.CE
 			try
 			{
 				//数据端结束读取
-				nBytesRead = gs.NetStream.NetworkStream.EndRead(ar);
+				nBytesRead = key.NetStream.NetworkStream.EndRead(ar);
 			}
 			catch (Exception ex)
 			{
 				//客户端断开连接操作，触发客户端断开事件
-				clientEvent.OnNnConnection(gs,sender);
-				gs.NetStream.Close();
+				clientEvent.OnNnConnection(key,sender);
+				key.NetStream.Close();
 				return;
 			}
 			int len = 0;
@@ -180,90 +180,90 @@ namespace Melroro.Valsavik.CE
 			{
 				if(nBytesRead <= 0)//客户端断开连接操作，触发客户端断开事件
 				{
-					clientEvent.OnNnConnection(gs,sender);
-					gs.NetStream.NetworkStream.Close();
+					clientEvent.OnNnConnection(key,sender);
+					key.NetStream.NetworkStream.Close();
 					return;
 				}
 				//每次开始获取数据需要解码
-				if(gs.NetMessage == null)
+				if(key.NetMessage == null)
 				{
 					//消息头可能分几次到达：收齐之前BodyPosition记已收到的头字节数
-					gs.BodyPosition += nBytesRead;
-					if(gs.BodyPosition < contractHelper.MessageHeaderLength)
+					key.BodyPosition += nBytesRead;
+					if(key.BodyPosition < contractHelper.MessageHeaderLength)
 						return;
-					nBytesRead = gs.BodyPosition;
-					gs.BodyPosition = 0;
-					gs.NetMessage = new NetMessage();
+					nBytesRead = key.BodyPosition;
+					key.BodyPosition = 0;
+					key.NetMessage = new NetMessage();
 					//解析客户端信息的包头
-					gs.NetMessage.Header = contractHelper.ParseMessageHeader(gs.Buffer, 0);
-					if(contractHelper.ValidateMessageToken(gs.NetMessage.Header))
+					key.NetMessage.Header = contractHelper.ParseMessageHeader(key.Buffer, 0);
+					if(contractHelper.ValidateMessageToken(key.NetMessage.Header))
 					{
-						if(gs.NetMessage.Header.ServiceType == 0)							
+						if(key.NetMessage.Header.ServiceType == 0)							
 						{
-							gs.NetMessage.Body= new byte[gs.NetMessage.Header.MessageBodyLength];
-							if(gs.NetMessage.Header.MessageBodyLength > 0)
-								Array.Copy(gs.Buffer, gs.NetMessage.Header.GetStreamLength(), gs.NetMessage.Body, 0, nBytesRead-gs.NetMessage.Header.GetStreamLength());
+							key.NetMessage.Body= new byte[key.NetMessage.Header.MessageBodyLength];
+							if(key.NetMessage.Header.MessageBodyLength > 0)
+								Array.Copy(key.Buffer, key.NetMessage.Header.GetStreamLength(), key.NetMessage.Body, 0, nBytesRead-key.NetMessage.Header.GetStreamLength());
 						}
 						else
 						{
-							clientEvent.OnRecieveFile(gs, gs.NetMessage.Header.GetStreamLength(),nBytesRead-gs.NetMessage.Header.GetStreamLength(), sender);
-							gs.Flag = 1;
+							clientEvent.OnRecieveFile(key, key.NetMessage.Header.GetStreamLength(),nBytesRead-key.NetMessage.Header.GetStreamLength(), sender);
+							key.Flag = 1;
 						}
-						gs.BodyPosition = nBytesRead-gs.NetMessage.Header.GetStreamLength();
+						key.BodyPosition = nBytesRead-key.NetMessage.Header.GetStreamLength();
 					}
 					else
 					{
-						gs.NetStream.NetworkStream.Close();
+						key.NetStream.NetworkStream.Close();
 						return;
 					}
 				}
 				else
 				{
-					len = gs.NetMessage.Header.MessageBodyLength - gs.BodyPosition;
-					if (0==gs.NetMessage.Header.ServiceType)
+					len = key.NetMessage.Header.MessageBodyLength - key.BodyPosition;
+					if (0==key.NetMessage.Header.ServiceType)
 					{
 						if (len < nBytesRead)
-							Array.Copy(gs.Buffer, 0, gs.NetMessage.Body, gs.BodyPosition, len);
+							Array.Copy(key.Buffer, 0, key.NetMessage.Body, key.BodyPosition, len);
 						else
-							Array.Copy(gs.Buffer, 0, gs.NetMessage.Body, gs.BodyPosition, nBytesRead);
+							Array.Copy(key.Buffer, 0, key.NetMessage.Body, key.BodyPosition, nBytesRead);
 					}
 						//如果主体未解析结束，接着取主体信息
 					else
-						clientEvent.OnRecieveFile(gs, 0, nBytesRead, sender);
+						clientEvent.OnRecieveFile(key, 0, nBytesRead, sender);
 
-					gs.BodyPosition += nBytesRead;
+					key.BodyPosition += nBytesRead;
 				}
 
-				if(gs.BodyPosition >= gs.NetMessage.Header.MessageBodyLength)
+				if(key.BodyPosition >= key.NetMessage.Header.MessageBodyLength)
 				{
-					if(gs.NetMessage.Header.ServiceType == 0)
+					if(key.NetMessage.Header.ServiceType == 0)
 					{
-						gs.ReciveOverTime=DateTime.Now;
-						clientEvent.OnRecieveData(gs, sender);
+						key.ReciveOverTime=DateTime.Now;
+						clientEvent.OnRecieveData(key, sender);
 					}
-					if(gs.NetMessage.Header.ServiceType == 1)
+					if(key.NetMessage.Header.ServiceType == 1)
 					{
-						gs.ReciveOverTime=DateTime.Now;
-						clientEvent.OnRecieveFile(gs,0,nBytesRead, sender);
+						key.ReciveOverTime=DateTime.Now;
+						clientEvent.OnRecieveFile(key,0,nBytesRead, sender);
 					}
 
 					if (Config.IfShowMonitorForNet=="1")
 					{
-						gs.ReciveOverTime=DateTime.Now;
-						MonitorNet.MonitorForm.InvokeContextKey("客返收",gs);
+						key.ReciveOverTime=DateTime.Now;
+						MonitorNet.MonitorForm.InvokeContextKey("客返收",key);
 					}
 					//解析包头被准备好进入到下次循环开始解析包头信息
-					gs.BodyPosition = 0;
-					gs.NetMessage = null;
-					gs.Flag = 0;
+					key.BodyPosition = 0;
+					key.NetMessage = null;
+					key.Flag = 0;
 				}
 			}
 			catch(Exception me)
 			{
 				//出错后修改状态，不出错再继续监听
-				gs.BodyPosition = 0;
-				gs.NetMessage = null;
-				gs.Flag = 0;
+				key.BodyPosition = 0;
+				key.NetMessage = null;
+				key.Flag = 0;
 				log.Error("客户端接受信息",me);
 			}
 			finally
@@ -271,15 +271,15 @@ namespace Melroro.Valsavik.CE
 				try
 				{
 					//只读到本条消息的结尾，下一条消息从消息头读起
-					int size = gs.NetMessage == null ? contractHelper.MessageHeaderLength - gs.BodyPosition : Math.Min(gs.Buffer.Length, gs.NetMessage.Header.MessageBodyLength - gs.BodyPosition);
-					if(gs.NetStream.NetworkStream.CanRead)gs.NetStream.NetworkStream.BeginRead  (gs.Buffer, gs.NetMessage == null ? gs.BodyPosition : 0, size, new AsyncCallback(OnRecievedData), gs);
+					int size = key.NetMessage == null ? contractHelper.MessageHeaderLength - key.BodyPosition : Math.Min(key.Buffer.Length, key.NetMessage.Header.MessageBodyLength - key.BodyPosition);
+					if(key.NetStream.NetworkStream.CanRead)key.NetStream.NetworkStream.BeginRead  (key.Buffer, key.NetMessage == null ? key.BodyPosition : 0, size, new AsyncCallback(OnRecievedData), key);
 				}
 				catch (Exception me)
 				{
 					//出错后修改状态，不出错再继续监听
-					gs.BodyPosition = 0;
-					gs.NetMessage = null;
-					gs.Flag = 0;
+					key.BodyPosition = 0;
+					key.NetMessage = null;
+					key.Flag = 0;
 					log.Error("客户端继续监听",me);
 				}
 			}

@@ -177,8 +177,8 @@ namespace Melroro.Valsavik.CE
 			if (fileNames != null && fileNames.Count > 0)
 			{
 				//首先检查文件是否存在，如果存在，然后检查文件是否完整
-				bool ret = true;
-				bool ret2 = true;
+				bool mainComplete = true;
+				bool backupComplete = true;
 				for (int i = 0; i < fileNames.Count; i++)
 				{
 					string fileName = (string)fileNames[i];
@@ -190,20 +190,20 @@ namespace Melroro.Valsavik.CE
 							//检查主文件是否完整
 							if (! CEFileUtil.CheckXmlFileComplete(doc))
 							{
-								ret = false;
+								mainComplete = false;
 								break;
 							}
 						}
 						else
 						{
 							//主文件无法打开
-							ret = false;
+							mainComplete = false;
 							break;
 						}
 					}
 				}
 				//如果主文件不完整，从备份文件向主文件拷贝
-				if (!ret)
+				if (!mainComplete)
 				{
 					for (int i = 0; i < fileNames.Count; i++)
 					{
@@ -257,13 +257,13 @@ namespace Melroro.Valsavik.CE
 								//检查备份文件是否完整
 								if (! CEFileUtil.CheckXmlFileComplete(doc))
 								{
-									ret2 = false;
+									backupComplete = false;
 									break;
 								}
 							}
 							else
 							{
-								ret2 = false;
+								backupComplete = false;
 								break;
 							}
 						}
@@ -273,7 +273,7 @@ namespace Melroro.Valsavik.CE
 						}
 					}
 
-					if (!ret2)
+					if (!backupComplete)
 					{
 						for (int i = 0; i < fileNames.Count; i++)
 						{

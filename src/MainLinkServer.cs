@@ -12,10 +12,10 @@ namespace Melroro.Valsavik.CE
 		}
 		public static LinkNetWorkState SendMessage(string serverIp,int port, ICommunicationEvent clientEvent, object sender, NetMessage message)
 		{
-			AsynTcpClient a = new AsynTcpClient (serverIp, port, clientEvent, sender);
-			LinkNetWorkState state =a.Start ();
+			AsynTcpClient client = new AsynTcpClient (serverIp, port, clientEvent, sender);
+			LinkNetWorkState state =client.Start ();
 			if (state == LinkNetWorkState.Connected) {
-				a.Send (message);
+				client.Send (message);
 			}
 			return state;
 		}

@@ -7,19 +7,19 @@ using Melroro.Valsavik.CE.Core;
 namespace Melroro.Valsavik.CE
 {
 	public delegate System.Windows.Forms.DialogResult ExceuteMethod();
-	public delegate void InsertContextKeyHandle(string directory,ContextKey key);
+	public delegate void InsertContextKeyHandle(string direction,ContextKey key);
 	/// <summary>
 	/// MonitorList 的摘要说明。
 	/// </summary>
 	public class MonitorList : System.Windows.Forms.Form
 	{
 		private System.Windows.Forms.ListView listView1;
-		private System.Windows.Forms.ColumnHeader columnHeaderType;
+		private System.Windows.Forms.ColumnHeader columnHeaderDirection;
 		private System.Windows.Forms.ColumnHeader columnHeaderName;
 		private System.Windows.Forms.ColumnHeader columnHeaderSize;
 		private System.Windows.Forms.ColumnHeader columnHeaderTime;
 		private System.Windows.Forms.ColumnHeader columnHeaderIp;
-		private System.Windows.Forms.ColumnHeader columnHeaderTType;
+		private System.Windows.Forms.ColumnHeader columnHeaderType;
 		private System.Windows.Forms.MainMenu mainMenu1;
 		private System.Windows.Forms.MenuItem menuItem1;
 		private System.Windows.Forms.MenuItem menuItem2;
@@ -42,13 +42,13 @@ namespace Melroro.Valsavik.CE
 			RemoveContextKeyEvent=new InsertContextKeyHandle(RemoveContextKey);
 			ExceuteMethodShow=new ExceuteMethod(base.ShowDialog);
 		}
-		public void InvokeContextKey(string directory,ContextKey key)
+		public void InvokeContextKey(string direction,ContextKey key)
 		{
-			this.listView1.Invoke(this.InsertContextKeyEvent,new object[] { directory,key});
+			this.listView1.Invoke(this.InsertContextKeyEvent,new object[] { direction,key});
 		}
-		public void InvokeRemoveContextKey(string directory,ContextKey key)
+		public void InvokeRemoveContextKey(string direction,ContextKey key)
 		{
-			this.listView1.Invoke(this.RemoveContextKeyEvent,new object[] { directory,key});
+			this.listView1.Invoke(this.RemoveContextKeyEvent,new object[] { direction,key});
 
 		}
 
@@ -66,12 +66,12 @@ namespace Melroro.Valsavik.CE
 			}
 			base.Dispose( disposing );
 		}
-		public void AddContextKey(string directory,ContextKey key)
+		public void AddContextKey(string direction,ContextKey key)
 		{
 			lock(this.listView1)
 			{
 				string[] sitem=new string[]{key.NetStream.GetStreamHashCode.ToString(),
-											   directory,
+											   direction,
 											   key.NetMessage.Header.ServiceType.ToString(),
 											   key.NetMessage.Header.ServiceName,
 											   key.NetMessage.Header.MessageBodyLength.ToString(),key.IP,
@@ -82,7 +82,7 @@ namespace Melroro.Valsavik.CE
 				this.listView1.Items.Insert(0,lviItem);
 			}
 		}
-		public void RemoveContextKey(string directory,ContextKey key)
+		public void RemoveContextKey(string direction,ContextKey key)
 		{
 			lock(this.listView1)
 			{
@@ -118,8 +118,8 @@ namespace Melroro.Valsavik.CE
 		private void InitializeComponent()
 		{
 			this.listView1 = new System.Windows.Forms.ListView();
+			this.columnHeaderDirection = new System.Windows.Forms.ColumnHeader();
 			this.columnHeaderType = new System.Windows.Forms.ColumnHeader();
-			this.columnHeaderTType = new System.Windows.Forms.ColumnHeader();
 			this.columnHeaderName = new System.Windows.Forms.ColumnHeader();
 			this.columnHeaderSize = new System.Windows.Forms.ColumnHeader();
 			this.columnHeaderIp = new System.Windows.Forms.ColumnHeader();
@@ -135,8 +135,8 @@ namespace Melroro.Valsavik.CE
 			this.listView1.BackColor = System.Drawing.SystemColors.InactiveCaptionText;
 			this.listView1.Columns.AddRange(new System.Windows.Forms.ColumnHeader[] {
 																						this.columnHeaderCode,
+																						this.columnHeaderDirection,
 																						this.columnHeaderType,
-																						this.columnHeaderTType,
 																						this.columnHeaderName,
 																						this.columnHeaderSize,
 																						this.columnHeaderIp,
@@ -149,14 +149,14 @@ namespace Melroro.Valsavik.CE
 			this.listView1.View = System.Windows.Forms.View.Details;
 			this.listView1.SelectedIndexChanged += new System.EventHandler(this.listView1_SelectedIndexChanged);
 			// 
+			// columnHeaderDirection
+			// 
+			this.columnHeaderDirection.Text = "方向";
+			this.columnHeaderDirection.Width = 47;
+			// 
 			// columnHeaderType
 			// 
-			this.columnHeaderType.Text = "方向";
-			this.columnHeaderType.Width = 47;
-			// 
-			// columnHeaderTType
-			// 
-			this.columnHeaderTType.Text = "类型";
+			this.columnHeaderType.Text = "类型";
 			// 
 			// columnHeaderName
 			// 

@@ -29,7 +29,7 @@ namespace Melroro.Valsavik.CE
 
 			int hashKey=key.NetStream.GetHashCode();
 			int nBytes=0;
-			int offset=0;
+			int len=0;
 			try
 			{
 				#region 前导条件的验证
@@ -98,11 +98,11 @@ namespace Melroro.Valsavik.CE
 				}
 				else//如果读缓冲区不为空，则继续读取
 				{
-					offset=key.NetMessage.Header.MessageBodyLength-key.BodyPosition;
+					len=key.NetMessage.Header.MessageBodyLength-key.BodyPosition;
 					if(key.NetMessage.Header.ServiceType==0)
 					{
-						if(offset<nBytes)
-							Array.Copy(key.Buffer,0,key.NetMessage.Body,key.BodyPosition,offset);
+						if(len<nBytes)
+							Array.Copy(key.Buffer,0,key.NetMessage.Body,key.BodyPosition,len);
 						else
 							Array.Copy(key.Buffer,0,key.NetMessage.Body,key.BodyPosition,nBytes);
 					}

@@ -205,7 +205,7 @@ namespace Melroro.Valsavik.CE.Core
 			start+=MaxRoundIdLen;
 
 			seatId=stringEncoder.GetStrFromStream(data,start,3);
-			start+=+3;
+			start+=3;
 			NowState=BitConverter.ToInt32(data,start);
 			start+=4;
 			CorrelationID=BitConverter.ToInt32(data,start);
@@ -263,7 +263,7 @@ namespace Melroro.Valsavik.CE.Core
 		{
 			//获取流的大小
 			int bufferLen=GetStreamLength();
-			byte[] buffer=new byte[(int)bufferLen];
+			byte[] buffer=new byte[bufferLen];
 
 
 			int offset=0;
@@ -273,14 +273,14 @@ namespace Melroro.Valsavik.CE.Core
 				buffer[offset+i]=tokenByte[i];
 			offset+=4;
 
-			byte[] contentByte=BitConverter.GetBytes(MessageBodyLength);
-			for(int i=0;i<contentByte.Length;i++)
-				buffer[offset+i]=contentByte[i];
+			byte[] bodyLengthByte=BitConverter.GetBytes(MessageBodyLength);
+			for(int i=0;i<bodyLengthByte.Length;i++)
+				buffer[offset+i]=bodyLengthByte[i];
 			offset+=4;
 			//往流中添加指令名称
-			byte[] serviceTypeByte=stringEncoder.GetBytesFromStr(serviceName);
-			for(int i=0;i<serviceTypeByte.Length;i++)
-				buffer[offset+i]=serviceTypeByte[i];
+			byte[] serviceNameByte=stringEncoder.GetBytesFromStr(serviceName);
+			for(int i=0;i<serviceNameByte.Length;i++)
+				buffer[offset+i]=serviceNameByte[i];
 			offset+=3;
 
 			//往流中添加当房间ID长度
@@ -344,9 +344,9 @@ namespace Melroro.Valsavik.CE.Core
 			offset+=4;
 
 			//往流中添加业务类型
-			byte[] serviceTypeByte2=BitConverter.GetBytes(ServiceType);
-			for(int i=0;i<serviceTypeByte2.Length;i++)
-				buffer[offset+i]=serviceTypeByte2[i];	
+			byte[] serviceTypeByte=BitConverter.GetBytes(ServiceType);
+			for(int i=0;i<serviceTypeByte.Length;i++)
+				buffer[offset+i]=serviceTypeByte[i];	
 			offset+=4;
 
 			return buffer;
