@@ -144,7 +144,7 @@ namespace Melroro.Valsavik.CE
 			IPEndPoint point=(IPEndPoint)client.RemoteEndPoint;
 			key.IP=point.Address.ToString();
 			AsyncCallback callback=new RecieveData(this.serverEvent,this.sender,this.contractHelper).OnRecieveData;
-            s.BeginRead(key.Buffer,0,contractHelper.MessageHeaderLength,callback,(object)key);
+            s.BeginRead(key.Buffer,0,contractHelper.MessageHeaderLength,callback,key);
 		}
 
 		public void Stop()

@@ -71,7 +71,7 @@ namespace Melroro.Valsavik.CE
 				//异步连接结束方法
 				AsyncCallback acb = new AsyncCallback(OnConnect);
 				//连接服务器
-				IAsyncResult ar = sockNow.BeginConnect(ipe, acb, sockNow);
+				sockNow.BeginConnect(ipe, acb, sockNow);
 				
 				this.WaiteConnection();
 			}
@@ -156,7 +156,6 @@ namespace Melroro.Valsavik.CE
 		{
 			//获取接受者从异步读取数据方法传过来的信息
 			ContextKey key=(ContextKey)ar.AsyncState;
-			int nKey = key.NetStream.GetHashCode();
 			if(!key.NetStream.NetworkStream.CanRead)
 			{
 				return;
@@ -168,7 +167,7 @@ namespace Melroro.Valsavik.CE
 				//数据端结束读取
 				nBytesRead = key.NetStream.NetworkStream.EndRead(ar);
 			}
-			catch (Exception ex)
+			catch (Exception)
 			{
 				//客户端断开连接操作，触发客户端断开事件
 				clientEvent.OnNnConnection(key,sender);

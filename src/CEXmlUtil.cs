@@ -182,10 +182,8 @@ namespace Melroro.Valsavik.CE
 		/// <returns>返回对应节点名的XmlNode对象</returns>
 		public static XmlNode GetSingleNode(XmlDocument xmlDoc,string nodeName)
 		{
-			XmlNode node = null;
 			//根据节点名称得到节点列表
-			node = xmlDoc.GetElementsByTagName(nodeName).Item(0);
-			return node;
+			return xmlDoc.GetElementsByTagName(nodeName).Item(0);
 		}
 		/// <summary>
 		/// 获得某个节点的子节点
@@ -242,10 +240,9 @@ namespace Melroro.Valsavik.CE
 		/// <returns>true创建成功,反之亦然.</returns>
 		public static bool CreateXMLFile(string fileName)
 		{
-			string fullName = fileName;
-			if (File.Exists(fullName))
+			if (File.Exists(fileName))
 				return false;
-			FileStream fs = File.Create(fullName);
+			FileStream fs = File.Create(fileName);
 			try
 			{
 				string filecontent = "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n" + 
@@ -269,15 +266,12 @@ namespace Melroro.Valsavik.CE
 		/// <returns></returns>
 		public static bool CreateXMLFile(string fileName,string content)
 		{
-			string fullName = fileName;
-			if (File.Exists(fullName))
+			if (File.Exists(fileName))
 				return false;
-			int pi = fileName.LastIndexOf("\\");
-			FileStream fs = File.Create(fullName);
+			FileStream fs = File.Create(fileName);
 			try
 			{
-				string filecontent = content;
-				byte[] contentbyte = System.Text.Encoding.UTF8.GetBytes(filecontent);
+				byte[] contentbyte = System.Text.Encoding.UTF8.GetBytes(content);
 				fs.Write(contentbyte,0,contentbyte.Length);
 				fs.Flush();
 				fs.Close();
@@ -302,15 +296,12 @@ namespace Melroro.Valsavik.CE
 		/// <returns></returns>
 		public static bool CreateASCIIFile(string fileName,string content)
 		{
-			string fullName = fileName;
-			if (File.Exists(fullName))
-				File.Delete(fullName);
-			int pi = fileName.LastIndexOf("\\");
-			FileStream fs = File.Create(fullName);
+			if (File.Exists(fileName))
+				File.Delete(fileName);
+			FileStream fs = File.Create(fileName);
 			try
 			{
-				string filecontent = content;
-				byte[] contentbyte = System.Text.Encoding.BigEndianUnicode.GetBytes(filecontent);
+				byte[] contentbyte = System.Text.Encoding.BigEndianUnicode.GetBytes(content);
 				fs.Write(contentbyte,0,contentbyte.Length);
 				fs.Flush();
 				fs.Close();
@@ -335,15 +326,12 @@ namespace Melroro.Valsavik.CE
 		/// <returns></returns>
 		public static bool CreateDefaultEncodeFile(string fileName,string content)
 		{
-			string fullName = fileName;
-			if (File.Exists(fullName))
-				File.Delete(fullName);
-			int pi = fileName.LastIndexOf("\\");
-			FileStream fs = File.Create(fullName);
+			if (File.Exists(fileName))
+				File.Delete(fileName);
+			FileStream fs = File.Create(fileName);
 			try
 			{
-				string filecontent = content;
-				byte[] contentbyte = System.Text.Encoding.Default.GetBytes(filecontent);
+				byte[] contentbyte = System.Text.Encoding.Default.GetBytes(content);
 				fs.Write(contentbyte,0,contentbyte.Length);
 				fs.Flush();
 				fs.Close();

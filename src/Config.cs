@@ -281,8 +281,7 @@ namespace Melroro.Valsavik.CE
         {
             get
             {
-                string ret = Config.Read("FIXED_NUM");
-                return ret;
+                return Config.Read("FIXED_NUM");
             }
             set
             {
@@ -296,8 +295,7 @@ namespace Melroro.Valsavik.CE
             get
             {
 
-                string ret = Config.Read("BLOCK_SIZE");
-                return ret;
+                return Config.Read("BLOCK_SIZE");
             }
             set
             {
@@ -308,8 +306,7 @@ namespace Melroro.Valsavik.CE
         {
             get
             {
-                string ret = Config.Read("GATE_LOGON");
-                return ret;
+                return Config.Read("GATE_LOGON");
             }
             set
             {
@@ -320,8 +317,7 @@ namespace Melroro.Valsavik.CE
         {
             get
             {
-                string ret = Config.Read("USER_NAME");
-                return ret;
+                return Config.Read("USER_NAME");
             }
             set
             {
@@ -333,8 +329,7 @@ namespace Melroro.Valsavik.CE
         {
             get
             {
-                string ret = Config.Read("USER_PASSWORD");
-                return ret;
+                return Config.Read("USER_PASSWORD");
             }
             set
             {
@@ -346,8 +341,7 @@ namespace Melroro.Valsavik.CE
         {
             get
             {
-                string ret = Config.Read("GATE_MAC");
-                return ret;
+                return Config.Read("GATE_MAC");
             }
             set
             {
@@ -374,8 +368,7 @@ namespace Melroro.Valsavik.CE
         {
             get
             {
-                string ret = Config.Read("TestPWD");
-                return ret;
+                return Config.Read("TestPWD");
             }
             set
             {

@@ -96,8 +96,7 @@ namespace Melroro.Valsavik.CE
 
             try
             {
-                string configFullName = "";
-                configFullName = Path.Combine(ConfigPath, "app.config");
+                string configFullName = Path.Combine(ConfigPath, "app.config");
                 if (xmlDoc == null)
                 {
                     //文件读入成功后才缓存
@@ -164,8 +163,7 @@ namespace Melroro.Valsavik.CE
         {
             get
             {
-                string ret = this.Read("EXAM_START");
-                return ret;
+                return this.Read("EXAM_START");
             }
             set
             {
@@ -178,8 +176,7 @@ namespace Melroro.Valsavik.CE
         {
             get
             {
-                string ret = this.Read("SEAT_TYPE");
-                return ret;
+                return this.Read("SEAT_TYPE");
             }
             set
             {
@@ -193,8 +190,7 @@ namespace Melroro.Valsavik.CE
         {
             get
             {
-                string ret = this.Read("ROOM_ID");
-                return ret;
+                return this.Read("ROOM_ID");
             }
             set
             {
@@ -206,8 +202,7 @@ namespace Melroro.Valsavik.CE
         {
             get
             {
-                string ret = this.Read("SEAT_ID");
-                return ret;
+                return this.Read("SEAT_ID");
             }
             set
             {
@@ -219,8 +214,7 @@ namespace Melroro.Valsavik.CE
         {
             get
             {
-                string ret = this.Read("EXAM_ID");
-                return ret;
+                return this.Read("EXAM_ID");
             }
             set
             {
@@ -232,8 +226,7 @@ namespace Melroro.Valsavik.CE
         {
             get
             {
-                string ret = this.Read("EXAM_ROUND");
-                return ret;
+                return this.Read("EXAM_ROUND");
             }
             set
             {
@@ -365,8 +358,7 @@ namespace Melroro.Valsavik.CE
         {
             get
             {
-                string ret = this.Read("DATA_ROOT");
-                return ret;
+                return this.Read("DATA_ROOT");
             }
             set
             {
@@ -377,8 +369,7 @@ namespace Melroro.Valsavik.CE
         {
             get
             {
-                string ret = this.Read("IMAGE_ROOT");
-                return ret;
+                return this.Read("IMAGE_ROOT");
             }
             set
             {
@@ -389,8 +380,7 @@ namespace Melroro.Valsavik.CE
         {
             get
             {
-                string ret = this.Read("CERT_ROOT");
-                return ret;
+                return this.Read("CERT_ROOT");
             }
             set
             {
@@ -401,8 +391,7 @@ namespace Melroro.Valsavik.CE
         {
             get
             {
-                string ret = this.Read("START_TIME");
-                return ret;
+                return this.Read("START_TIME");
             }
             set
             {
@@ -413,8 +402,7 @@ namespace Melroro.Valsavik.CE
         {
             get
             {
-                string ret = this.Read("TIME_USED");
-                return ret;
+                return this.Read("TIME_USED");
             }
             set
             {
@@ -425,8 +413,7 @@ namespace Melroro.Valsavik.CE
         {
             get
             {
-                string ret = this.Read("TIME_REMAIN");
-                return ret;
+                return this.Read("TIME_REMAIN");
             }
             set
             {
@@ -437,8 +424,7 @@ namespace Melroro.Valsavik.CE
         {
             get
             {
-                string ret = this.Read("BAK_SERVER_IP_LIST");
-                return ret;
+                return this.Read("BAK_SERVER_IP_LIST");
             }
             set
             {
@@ -449,8 +435,7 @@ namespace Melroro.Valsavik.CE
 		{
 			get
 			{
-				string ret = this.Read("KEYPASSWORD");
-				return ret;
+				return this.Read("KEYPASSWORD");
 			}
 			set
 			{
@@ -461,8 +446,7 @@ namespace Melroro.Valsavik.CE
         {
             get
             {
-                string ret = this.Read("ISUSBKEY");
-                return ret;
+                return this.Read("ISUSBKEY");
             }
             set
             {
@@ -473,8 +457,7 @@ namespace Melroro.Valsavik.CE
         {
             get
             {
-                string ret =this.Read("IF_MAKE_BAKSERVER");
-                return ret;
+                return this.Read("IF_MAKE_BAKSERVER");
             }
             set
             {
@@ -485,8 +468,7 @@ namespace Melroro.Valsavik.CE
         {
             get
             {
-                string ret = this.Read("BakServerRunDataDirectory");
-                return ret;
+                return this.Read("BakServerRunDataDirectory");
             }
             set
             {
@@ -497,8 +479,7 @@ namespace Melroro.Valsavik.CE
         {
             get
             {
-                string ret = this.Read("IfForceExamLogin");
-                return ret;
+                return this.Read("IfForceExamLogin");
             }
             set
             {
@@ -511,8 +492,7 @@ namespace Melroro.Valsavik.CE
             rwLock.AcquireWriterLock(-1);
             try
             {
-                string configFullName = "";
-                configFullName = Path.Combine(ConfigPath, "app.config");
+                string configFullName = Path.Combine(ConfigPath, "app.config");
                 if (xmlDoc == null)
                 {
                     //文件读入成功后才缓存

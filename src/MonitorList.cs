@@ -29,7 +29,6 @@ namespace Melroro.Valsavik.CE
 		private System.ComponentModel.Container components = null;
 		public InsertContextKeyHandle InsertContextKeyEvent;
 		public InsertContextKeyHandle RemoveContextKeyEvent;
-		private object oLock=new object();
 		private System.Windows.Forms.ColumnHeader columnHeaderCode;
 		private ExceuteMethod ExceuteMethodShow;
 		public MonitorList()

@@ -27,7 +27,6 @@ namespace Melroro.Valsavik.CE
 		{
 			ContextKey key=(ContextKey)ar.AsyncState;
 
-			int hashKey=key.NetStream.GetHashCode();
 			int nBytes=0;
 			int len=0;
 			try
@@ -162,7 +161,7 @@ namespace Melroro.Valsavik.CE
 					{
 						//只读到本条消息的结尾，下一条消息从消息头读起
 						int size=key.NetMessage==null?contractHelper.MessageHeaderLength-key.BodyPosition:Math.Min(key.Buffer.Length,key.NetMessage.Header.MessageBodyLength-key.BodyPosition);
-						key.NetStream.NetworkStream.BeginRead(key.Buffer,key.NetMessage==null?key.BodyPosition:0,size,new AsyncCallback(OnRecieveData),(object)key);
+						key.NetStream.NetworkStream.BeginRead(key.Buffer,key.NetMessage==null?key.BodyPosition:0,size,new AsyncCallback(OnRecieveData),key);
 					}
 					catch(Exception e)
 					{

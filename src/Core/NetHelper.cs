@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Text;
 
 namespace Melroro.Valsavik.CE.Core
 {
@@ -81,7 +80,6 @@ namespace Melroro.Valsavik.CE.Core
 
 				//每次发送1024byte
 				byte[] buff=new byte[1024];
-				UTF8Encoding encoder=new UTF8Encoding(true);
 
 				int len=0;
 				while((len=file.Read(buff,0,buff.Length))>0)

@@ -98,7 +98,7 @@ namespace Melroro.Valsavik.CE.Core
 				header.ToStream(buff,0);
 				header.MessageBodyLength=body.Length;
 				for(int i=0;i<header.MessageBodyLength;i++)
-					buff[(int)headerLen+i]=body[i];
+					buff[headerLen+i]=body[i];
 				return buff;
 			}
 

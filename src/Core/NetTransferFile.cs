@@ -3,7 +3,6 @@ using System.Collections;
 using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
-using System.Text;
 using System.Threading;
 using log4net;
 
@@ -26,8 +25,6 @@ namespace Melroro.Valsavik.CE.Core
 		private static Queue queueSendFileObject=new Queue();
 		private static int MaxSameSendCount=10;
 		private static int NowSameSendCount=0;
-        private static  object oLock=new object(); 
-		private object lockObject=new object();
 
         private object sender;
 		public NetTransferFile(object sender)
@@ -115,7 +112,7 @@ namespace Melroro.Valsavik.CE.Core
 						throw new Exception("文件传输:"+fileName+"文件不存在");
 					file=new FileStream(fileName,FileMode.Open,FileAccess.Read);
 					header.MessageBodyLength=(int)file.Length;
-					NetTransferFileEventArgs e=new NetTransferFileEventArgs((int)header.MessageBodyLength,0,null);
+					NetTransferFileEventArgs e=new NetTransferFileEventArgs(header.MessageBodyLength,0,null);
 
 					//发送头的信息
 					netStream.Write(new NetMessage(header));
@@ -125,10 +122,8 @@ namespace Melroro.Valsavik.CE.Core
 
 					//每次发送2048byte
 					byte[] buff=new byte[2048];
-					UTF8Encoding encoder=new UTF8Encoding(true);
 
 					int len=0;
-					int i=1;
 					while((len=file.Read(buff,0,buff.Length))>0)
 					{
 						netStream.Write(buff,0,len);
@@ -136,7 +131,6 @@ namespace Melroro.Valsavik.CE.Core
 						e.NowLen+=len;
 						if(this.OnSendFileEvent!=null)
 							this.OnSendFileEvent(this.sender,e);
-						i++;
 					}
 					Thread.Sleep(20);
 
