@@ -197,7 +197,7 @@ namespace Melroro.Valsavik.CE
 					key.NetMessage.Header = contractHelper.ParseMessageHeader(key.Buffer, 0);
 					if(contractHelper.ValidateMessageToken(key.NetMessage.Header))
 					{
-						if(key.NetMessage.Header.ServiceType == 0)							
+						if(key.NetMessage.Header.ServiceType == (int)ServiceType.Common)							
 						{
 							key.NetMessage.Body= new byte[key.NetMessage.Header.MessageBodyLength];
 							if(key.NetMessage.Header.MessageBodyLength > 0)
@@ -219,7 +219,7 @@ namespace Melroro.Valsavik.CE
 				else
 				{
 					len = key.NetMessage.Header.MessageBodyLength - key.BodyPosition;
-					if (0==key.NetMessage.Header.ServiceType)
+					if ((int)ServiceType.Common==key.NetMessage.Header.ServiceType)
 					{
 						if (len < nBytesRead)
 							Array.Copy(key.Buffer, 0, key.NetMessage.Body, key.BodyPosition, len);
@@ -235,12 +235,12 @@ namespace Melroro.Valsavik.CE
 
 				if(key.BodyPosition >= key.NetMessage.Header.MessageBodyLength)
 				{
-					if(key.NetMessage.Header.ServiceType == 0)
+					if(key.NetMessage.Header.ServiceType == (int)ServiceType.Common)
 					{
 						key.ReciveOverTime=DateTime.Now;
 						clientEvent.OnRecieveData(key, sender);
 					}
-					if(key.NetMessage.Header.ServiceType == 1)
+					if(key.NetMessage.Header.ServiceType == (int)ServiceType.File)
 					{
 						key.ReciveOverTime=DateTime.Now;
 						clientEvent.OnRecieveFile(key,0,nBytesRead, sender);

@@ -76,7 +76,7 @@ namespace Melroro.Valsavik.CE
 					
 					if(this.contractHelper.ValidateMessageToken(key.NetMessage.Header))
 					{
-						if(key.NetMessage.Header.ServiceType==0)
+						if(key.NetMessage.Header.ServiceType==(int)ServiceType.Common)
 						{
 							key.NetMessage.Body=new byte[key.NetMessage.Header.MessageBodyLength];
 							Array.Copy(key.Buffer,key.NetMessage.Header.GetStreamLength(),key.NetMessage.Body,0,nBytes-key.NetMessage.Header.GetStreamLength());
@@ -98,7 +98,7 @@ namespace Melroro.Valsavik.CE
 				else//如果读缓冲区不为空，则继续读取
 				{
 					len=key.NetMessage.Header.MessageBodyLength-key.BodyPosition;
-					if(key.NetMessage.Header.ServiceType==0)
+					if(key.NetMessage.Header.ServiceType==(int)ServiceType.Common)
 					{
 						if(len<nBytes)
 							Array.Copy(key.Buffer,0,key.NetMessage.Body,key.BodyPosition,len);
@@ -114,14 +114,14 @@ namespace Melroro.Valsavik.CE
 				if(key.BodyPosition==key.NetMessage.Header.MessageBodyLength)
 				{
 					//未接收到文件
-					if(key.NetMessage.Header.ServiceType==0)
+					if(key.NetMessage.Header.ServiceType==(int)ServiceType.Common)
 					{
 						//接收完毕
 						key.ReciveOverTime=DateTime.Now;
 						this.serverEvent.OnRecieveData(key,this.sender);
 					}
 					//接受文件
-					if(key.NetMessage.Header.ServiceType==1)
+					if(key.NetMessage.Header.ServiceType==(int)ServiceType.File)
 					{
 						//接收完毕
 						key.ReciveOverTime=DateTime.Now;

@@ -62,7 +62,7 @@ namespace Melroro.Valsavik.CE.Core
 		}
 		public static void SendFile(IMessageHeader header,string fileName,ISafeNetworkStream netStream)
 		{
-			header.ServiceType=1;
+			header.ServiceType=(int)ServiceType.File;
 
 			FileStream file=null;
 			try

@@ -103,7 +103,7 @@ namespace Melroro.Valsavik.CE.Core
             lock(netStream)
             {
 			
-				header.ServiceType=1;
+				header.ServiceType=(int)ServiceType.File;
 
 				FileStream file=null;
 				try
